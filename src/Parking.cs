@@ -6,6 +6,7 @@ public class Parking : MonoBehaviour
 {
     public GamePlay   gamePlay;
     public GameObject levelComplete;
+    private bool      isCompleting = false;
 
     void OnTriggerEnter (Collider collider)
     {
@@ -21,8 +22,9 @@ public class Parking : MonoBehaviour
             }
         } else 
         {
-            if (collider.transform.root.name.Contains ("Parking2"))
+            if (collider.transform.root.name.Contains ("Parking2") && !isCompleting)
             {
+                isCompleting = true;
                 StartCoroutine (WaitForLevelCompleteDialog (1));
             }
         }

@@ -35,18 +35,18 @@ public class SteamRoller : MonoBehaviour
 
     void OnTriggerEnter (Collider collider)
     {
-        // Counts trigger entries rather than distinct pieces, so driving over a piece twice counts
-        // twice. Assigning .material gives that renderer its own material instance.
-        if (collider.name.Contains ("BridgeRoad")) 
+        // Counts each piece once, when it is first painted, so driving over a piece twice counts
+        // once. Assigning .material gives that renderer its own material instance.
+        if (collider.name.Contains ("BridgeRoad") && collider.GetComponent<MeshRenderer> ().sharedMaterial != newMaterial) 
         {
             collider.GetComponent<MeshRenderer> ().material = newMaterial;
             counter++;
-        }
 
-        // The level ends when the count is exactly 24.
-        if (counter == 24) 
-        {
-            StartCoroutine (WaitForLevelCompleteDialog (1));
+            // The level ends when the count is exactly 24.
+            if (counter == 24) 
+            {
+                StartCoroutine (WaitForLevelCompleteDialog (1));
+            }
         }
     }
 

@@ -243,7 +243,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void RollerSmoothsTheRoadAndCompletesAfter24RoadContacts ()
+    public void RollerSmoothsTheRoadAndCompletesOnceAll24PiecesAreSmooth ()
     {
         Play (9, "ok", "frames 1");
         PlayerPrefs.SetInt ("UnlockedLevels", 9);
@@ -264,6 +264,8 @@ public class LevelTests
         Assert.False (Get ("LevelComplete").activeSelf);
 
         Run ("touch SteamRoller BridgeRoad1", "frames 70");
+        Assert.False (Get ("LevelComplete").activeSelf);
+        Run ("touch SteamRoller BridgeRoad24", "frames 70");
         Assert.True (Get ("LevelComplete").activeSelf);
         Assert.Equal (10, PlayerPrefs.GetInt ("UnlockedLevels", 1));
     }

@@ -24,5 +24,10 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material;
+
+        public Material sharedMaterial
+        {
+            get { return material; }
+        }
     }
 }
